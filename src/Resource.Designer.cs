@@ -1,0 +1,17 @@
+namespace AnesthesiaCrossPlatform
+{
+    public partial class Resource
+    {
+        public partial class Color
+        {
+            static Color()
+            {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+
+            private Color()
+            {
+            }
+        }
+    }
+}
