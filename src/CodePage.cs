@@ -6,6 +6,7 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Storage;
+using AnesthesiaCrossPlatform.Resources.Strings;
 
 namespace AnesthesiaCrossPlatform
 {
@@ -114,17 +115,17 @@ namespace AnesthesiaCrossPlatform
             
             _peaAsystoleView = new ContentView
             {
-                Content = new Label { Text = Resources.Strings.AppResources.PEAAsystole }
+                Content = new Label { Text = AppResources.PEAAsystole }
             };
 
             _vfUnstableVTView = new ContentView
             {
-                Content = new Label { Text = Resources.Strings.AppResources.VFUnstVT }
+                Content = new Label { Text = AppResources.VFUnstVT }
             };
 
             _thirdBtnView = new ContentView
             {
-                Content = new Label { Text = Resources.Strings.AppResources.BradyTachy }
+                Content = new Label { Text = AppResources.BradyTachy }
             };
             mainPage = new MainPage();
             // The default weight is 25 and the default units index is 1 (kg), so a first run
@@ -152,20 +153,20 @@ namespace AnesthesiaCrossPlatform
             
             // Cleared before filling so the H & T list holds exactly one header and one line.
             handtll.Children.Clear();
-            handtll.Children.Add(mainPage.GetHeaderLine(Resources.Strings.AppResources.ReversibleCausesCardiacArrest, Colors.Gray, false, -1200));
-            handtll.Children.Add(mainPage.GetLine(Resources.Strings.AppResources.H1 + "\n" +
-                                                  Resources.Strings.AppResources.H2 + "\n" +
-                                                  Resources.Strings.AppResources.H3 + "\n" +
-                                                  Resources.Strings.AppResources.H4 + "\n" +
-                                                  Resources.Strings.AppResources.H5 + "\n" +
-                                                  Resources.Strings.AppResources.H6 + "\n" +
-                                                  Resources.Strings.AppResources.H7 + "\n",
-                                                 Colors.White, Resources.Strings.AppResources.T1 + "\n" +
-                                                  Resources.Strings.AppResources.T2 + "\n" +
-                                                  Resources.Strings.AppResources.T3 + "\n" +
-                                                  Resources.Strings.AppResources.T4 + "\n" +
-                                                  Resources.Strings.AppResources.T5 + "\n" +
-                                                  Resources.Strings.AppResources.T6 + "\n", Colors.White, -1204,true));
+            handtll.Children.Add(mainPage.GetHeaderLine(AppResources.ReversibleCausesCardiacArrest, Colors.Gray, false, -1200));
+            handtll.Children.Add(mainPage.GetLine(AppResources.H1 + "\n" +
+                                                  AppResources.H2 + "\n" +
+                                                  AppResources.H3 + "\n" +
+                                                  AppResources.H4 + "\n" +
+                                                  AppResources.H5 + "\n" +
+                                                  AppResources.H6 + "\n" +
+                                                  AppResources.H7 + "\n",
+                                                 Colors.White, AppResources.T1 + "\n" +
+                                                  AppResources.T2 + "\n" +
+                                                  AppResources.T3 + "\n" +
+                                                  AppResources.T4 + "\n" +
+                                                  AppResources.T5 + "\n" +
+                                                  AppResources.T6 + "\n", Colors.White, -1204,true));
             Image image = new Image
             {
                 Source = "subcostal.png",
@@ -173,7 +174,7 @@ namespace AnesthesiaCrossPlatform
             };
             _POCUSview = new StackLayout
             {
-                Children = { new Label{ Text = Resources.Strings.AppResources.POCUS }, image
+                Children = { new Label{ Text = AppResources.POCUS }, image
                 , getLink("External: Subcostal Web Reference", $"https://e-echocardiography.com/page/page.php?UID=1429484762")}
             };
 
@@ -484,9 +485,9 @@ namespace AnesthesiaCrossPlatform
             et_wt.WidthRequest = 60;
             et_wt.HeightRequest = 60;
             et_wt.TextChanged += Et_wt_TextChangedCode;
-            weightll.Children.Add(new Label { Text = Resources.Strings.AppResources.WeightLabel, VerticalOptions = LayoutOptions.Center });
+            weightll.Children.Add(new Label { Text = AppResources.WeightLabel, VerticalOptions = LayoutOptions.Center });
             weightll.Children.Add(et_wt);
-            rg_wt = new Picker { Title = Resources.Strings.AppResources.WeightUnits, HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center };
+            rg_wt = new Picker { Title = AppResources.WeightUnits, HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center };
             rg_wt.SelectedIndexChanged += Rg_wt_SelectedIndexChangedCode;
             List<string> list = new List<string>();
             list.Add("lb");
@@ -652,8 +653,8 @@ namespace AnesthesiaCrossPlatform
             var result = await DisplayAlert("Warning", "Leaving this page may cause failure of the running timer announcements. Do you wish to proceed?", "Exit the Page", "Stay on the Page");
             if (result)
             {
-                // Runs the default back handling only after the user confirms.
-                base.OnBackButtonPressed();
+                // Leaves the page only after the user confirms.
+                await Navigation.PopAsync();
             }
         }
 

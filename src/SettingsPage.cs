@@ -109,7 +109,7 @@ public class SettingsPage : ContentPage
     {
        StackLayout layout = new StackLayout();
 
-        layout.Children.Add(mainPage.GetDrugLine(Drug.Lidocaine, -1));
+        layout.Children.Add(mainPage.GetDrugLine(Drug.LidoPeri, -1));
         layout.Children.Add(mainPage.GetDrugLine(Drug.Fentanyl, -1));
         layout.Children.Add(mainPage.GetDrugLine(Drug.Propofol, -1));
         layout.Children.Add(mainPage.GetDrugLine(Drug.Rocuronium, -1));
