@@ -13,7 +13,7 @@ static class OnPhone
 {
     public static void Run(Func<Phone, Task> test, string dataFolder = null)
     {
-        dataFolder ??= Directory.CreateTempSubdirectory("anesthesia-test").FullName;
+        dataFolder ??= NewDataFolder();
         Phone.Loop.Run(async () =>
         {
             Phone phone = Phone.Start(dataFolder);
@@ -24,13 +24,48 @@ static class OnPhone
         }, TimeSpan.FromMinutes(2));
     }
 
+    public static string NewDataFolder() => Directory.CreateTempSubdirectory("anesthesia-test").FullName;
+
+    /// <summary>
+    /// Time for what a tap started: a push, a database call, an alert.
+    /// </summary>
+    public static Task Settle() => Task.Delay(200);
+
     /// <summary>
     /// Every element under one, in order.
     /// </summary>
     public static IEnumerable<Element> All(Element element) =>
         new[] { element }.Concat(((IVisualTreeElement)element).GetVisualChildren().OfType<Element>().SelectMany(All));
 
+    public static List<string> Texts(Element element) => All(element).OfType<Label>().Select(label => label.Text).ToList();
+
+    /// <summary>
+    /// The text beside a drug line's name, its dose, within a part of the page.
+    /// </summary>
+    public static string Dose(Element element, string nameAndRoute)
+    {
+        List<string> texts = Texts(element);
+        return texts[texts.IndexOf(nameAndRoute) + 1];
+    }
+
+    /// <summary>
+    /// Shown on screen: it and every element above it visible.
+    /// </summary>
+    public static bool Shown(Element element) =>
+        element == null || ((element is not VisualElement visual || visual.IsVisible) && Shown(element.Parent));
+
+    public static Button Button(Element element, string text) => All(element).OfType<Button>().First(b => b.Text == text);
+
     public static void Tap(Button button) => ((IButtonController)button).SendClicked();
 
-    public static Button Button(Page page, string text) => All(page).OfType<Button>().First(b => b.Text == text);
+    public static void Tap(ToolbarItem item) => ((IMenuItemController)item).Activate();
+
+    /// <summary>
+    /// Taps a line that carries a TapGestureRecognizer, such as a drug line.
+    /// </summary>
+    public static void Tap(View line)
+    {
+        TapGestureRecognizer tap = line.GestureRecognizers.OfType<TapGestureRecognizer>().First();
+        tap.Command.Execute(tap.CommandParameter);
+    }
 }

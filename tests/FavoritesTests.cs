@@ -1,0 +1,70 @@
+using AnesthesiaCrossPlatform;
+using AnesthesiaCrossPlatform.Resources.Strings;
+using static Tests.OnPhone;
+
+namespace Tests;
+
+public class FavoritesTests
+{
+    /// <summary>
+    /// The lines of the Favorites section: between its header and the first section of the list.
+    /// </summary>
+    static List<string> Favorites(Page home)
+    {
+        List<string> texts = Texts(home);
+        int start = texts.IndexOf("Favorites") + 1;
+        return texts.GetRange(start, texts.IndexOf(AppResources.EmergencyDrugs) - start).Where((text, i) => i % 2 == 0).ToList();
+    }
+
+    static View Line(Element element, string nameAndRoute) =>
+        All(element).OfType<View>().First(view => view.GestureRecognizers.Count > 0 && Texts(view).First() == nameAndRoute);
+
+    [Fact]
+    public void TheSixDefaultsAreSeededOncePerInstall()
+    {
+        string dataFolder = NewDataFolder();
+        string[] seeds = { "Fentanyl IV", "Propofol IV", "Rocuronium IV", "Ondansetron IV", "Neostigmine IV", "Sugammadex IV" };
+        Run(async phone =>
+        {
+            Assert.Equal(seeds, Favorites(phone.CurrentPage()));
+            await new Dbc().SetupDBs();
+            Assert.Equal(6, (await new Dbc().GetFavorites()).Count);
+        }, dataFolder);
+        Run(async phone =>
+        {
+            Assert.Equal(seeds, Favorites(phone.CurrentPage()));
+            await Settle();
+        }, dataFolder);
+    }
+
+    [Fact]
+    public void AFavoriteIsAddedAndRemovedThroughTheActionSheetAndKept()
+    {
+        string dataFolder = NewDataFolder();
+        Run(async phone =>
+        {
+            Page home = phone.CurrentPage();
+            Tap(Line(home, "Ketamine IM"));
+            await Settle();
+            var sheet = Assert.IsType<CustomActionSheetModalPage>(phone.CurrentPage());
+            Assert.Contains("ketamine", Texts(sheet));
+            Tap(Button(sheet, "Add to Favorites"));
+            await Settle();
+            Tap(Button(sheet, "Close"));
+            await Settle();
+            Assert.Equal("Ketamine IM", Favorites(home).Last());
+
+            // The favourite's own line offers to remove it.
+            Tap(Line(home, "Fentanyl IV"));
+            await Settle();
+            Tap(Button(phone.CurrentPage(), "Remove from Favorites"));
+            await Settle();
+            Assert.DoesNotContain("Fentanyl IV", Favorites(home));
+        }, dataFolder);
+        Run(async phone =>
+        {
+            Assert.Equal(new[] { "Propofol IV", "Rocuronium IV", "Ondansetron IV", "Neostigmine IV", "Sugammadex IV", "Ketamine IM" }, Favorites(phone.CurrentPage()));
+            await Settle();
+        }, dataFolder);
+    }
+}
