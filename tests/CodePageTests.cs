@@ -1,25 +1,17 @@
 using AnesthesiaCrossPlatform;
 using AnesthesiaCrossPlatform.Resources.Strings;
-using StandInPhone;
 using static Tests.OnPhone;
 
 namespace Tests;
 
 public class CodePageTests
 {
-    static async Task<Page> OpenCodePage(Phone phone)
-    {
-        Tap(AppShell.codetbi);
-        await Settle();
-        return phone.CurrentPage();
-    }
-
     static Label Log(Page code) => All(code).OfType<Label>().Single(label => label.FontSize == 9);
 
     [Fact]
     public void EventsAreLoggedNewestFirstAndKeptBelowTheNextPagesHeader() => Run(async phone =>
     {
-        Page code = await OpenCodePage(phone);
+        Page code = await Open(phone, AppShell.codetbi);
         Tap(Button(code, "Shock"));
         Tap(Button(code, "ROSC"));
         string log = Log(code).Text;
@@ -34,7 +26,7 @@ public class CodePageTests
     [Fact]
     public void EachTabShowsItsViewAloneAndDisablesItsButton() => Run(async phone =>
     {
-        Page code = await OpenCodePage(phone);
+        Page code = await Open(phone, AppShell.codetbi);
         var tabs = new (string button, string shows)[]
         {
             ("PEA/Asys", AppResources.PEAAsystole), ("VF/Unst VT", AppResources.VFUnstVT), ("BradyTachy", AppResources.BradyTachy),
@@ -56,7 +48,7 @@ public class CodePageTests
     [Fact]
     public void TheWeightTypedThereChangesTheEmergencyDoses() => Run(async phone =>
     {
-        Page code = await OpenCodePage(phone);
+        Page code = await Open(phone, AppShell.codetbi);
         Entry weight = All(code).OfType<Entry>().Single();
         weight.Text = "40";
         Assert.Equal("150 mg", Dose(code, "Amiodarone IV"));
@@ -69,7 +61,7 @@ public class CodePageTests
     [Fact]
     public void TheLogIsClearedOnlyAfterYes() => Run(async phone =>
     {
-        Page code = await OpenCodePage(phone);
+        Page code = await Open(phone, AppShell.codetbi);
         Tap(Button(code, "Shock"));
         Tap(Button(code, "❌"));
         await Settle();
@@ -90,7 +82,7 @@ public class CodePageTests
     [Fact]
     public void BackAsksFirstOnlyWhileACountdownRuns() => Run(async phone =>
     {
-        Page code = await OpenCodePage(phone);
+        Page code = await Open(phone, AppShell.codetbi);
         var cpr = (CountdownButton)Button(code, "StartCPR");
         Tap(cpr);
         phone.Shell.SendBackButtonPressed();
@@ -108,7 +100,7 @@ public class CodePageTests
         Assert.IsType<MainPage>(phone.CurrentPage());
         cpr.StopCountdown();
 
-        await OpenCodePage(phone);
+        await Open(phone, AppShell.codetbi);
         phone.Shell.SendBackButtonPressed();
         await Settle();
         Assert.Null(phone.Alert);

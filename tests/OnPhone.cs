@@ -54,6 +54,16 @@ static class OnPhone
     public static bool Shown(Element element) =>
         element == null || ((element is not VisualElement visual || visual.IsVisible) && Shown(element.Parent));
 
+    /// <summary>
+    /// Opens a tool from the toolbar and gives its page.
+    /// </summary>
+    public static async Task<Page> Open(Phone phone, ToolbarItem tool)
+    {
+        Tap(tool);
+        await Settle();
+        return phone.CurrentPage();
+    }
+
     public static Button Button(Element element, string text) => All(element).OfType<Button>().First(b => b.Text == text);
 
     public static void Tap(Button button) => ((IButtonController)button).SendClicked();

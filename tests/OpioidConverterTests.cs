@@ -8,9 +8,7 @@ public class OpioidConverterTests
     [Fact]
     public void TheTableConvertsTheDoseLessTheReduction() => Run(async phone =>
     {
-        Tap(AppShell.opioidtbi);
-        await Settle();
-        Page page = phone.CurrentPage();
+        Page page = await Open(phone, AppShell.opioidtbi);
         Entry quantity = All(page).OfType<Entry>().Single();
         Picker agent = All(page).OfType<Picker>().Single();
         Slider slider = All(page).OfType<Slider>().Single();

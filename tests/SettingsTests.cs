@@ -8,9 +8,7 @@ public class SettingsTests
     [Fact]
     public void TheFontSizeStaysWithinFourToTwentyTwoAndReachesTheHomePage() => Run(async phone =>
     {
-        Tap(AppShell.settingstbi);
-        await Settle();
-        Page page = phone.CurrentPage();
+        Page page = await Open(phone, AppShell.settingstbi);
         for (int i = 0; i < 10; i++)
             Tap(Button(page, "Font Size +"));
         Assert.Equal(22, Preferences.Get("fontsize1", 0));

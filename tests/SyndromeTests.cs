@@ -8,9 +8,7 @@ public class SyndromeTests
     [Fact]
     public void TheSearchKeepsFuzzyMatchesAndOpensTheOneSelected() => Run(async phone =>
     {
-        Tap(AppShell.syndromestbi);
-        await Settle();
-        Page page = phone.CurrentPage();
+        Page page = await Open(phone, AppShell.syndromestbi);
         SearchBar search = All(page).OfType<SearchBar>().Single();
         ListView list = All(page).OfType<ListView>().Single();
         List<string> Names() => list.ItemsSource.Cast<SyndromeClass>().Select(s => s.Syndrome).ToList();
