@@ -153,7 +153,7 @@ public class Screen
                 Add(view, "tap: " + string.Join(" | ", Labels(view).Select(label => label.Text)) + Size(Labels(view).FirstOrDefault()));
                 return;
             case Label label:
-                text.AppendLine(label.Text + Size(label));
+                text.AppendLine((label.Text ?? "").TrimEnd('\n') + Size(label));
                 return;
         }
         foreach (Element child in ((IVisualTreeElement)element).GetVisualChildren().OfType<Element>())
@@ -167,7 +167,7 @@ public class Screen
     /// <summary>
     /// Text at other than the phone's usual size (unset, or 14) says its size.
     /// </summary>
-    static string Size(Label label) => label == null || label.FontSize is -1 or 14 ? "" : $" (size {label.FontSize})";
+    static string Size(Label label) => label == null || label.FontSize <= 0 || label.FontSize == 14 ? "" : $" (size {label.FontSize})";
 
     static string State(bool enabled) => enabled ? " (enabled)" : " (disabled)";
 
