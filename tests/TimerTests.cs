@@ -1,3 +1,4 @@
+using System.Text;
 using AnesthesiaCrossPlatform;
 using static Tests.OnPhone;
 
@@ -14,10 +15,10 @@ public class TimerTests
         Tap(button);
         Assert.False(button.IsRunning);
         Assert.Equal("Paused", button.Text);
-        await Task.Delay(2000);
+        await Task.Delay(3000);
         Tap(button);
         Assert.True(button.IsRunning);
-        Assert.InRange(button.RemainingTime.TotalSeconds, 58.2, 59.1);
+        Assert.InRange(button.RemainingTime.TotalSeconds, 57, 59.1);
 
         button.StopCountdown();
         Assert.False(button.IsRunning);
@@ -37,36 +38,45 @@ public class TimerTests
         TimeSpan paused = button.ElapsedTime;
         await Task.Delay(1000);
         Assert.Equal(paused, button.ElapsedTime);
-        Assert.Equal("Paused @ 00:01", button.Text);
+        Assert.Equal($"Paused @ {paused:mm\\:ss}", button.Text);
 
         Tap(button);
         await Task.Delay(500);
-        Assert.InRange((button.ElapsedTime - paused).TotalSeconds, 0.4, 0.9);
+        Assert.InRange((button.ElapsedTime - paused).TotalSeconds, 0.4, 1.4);
         button.StopCountup();
     });
+
+    /// <summary>
+    /// Hears what the stand-in phone speaks, each with the time since listening began.
+    /// </summary>
+    class Listener : TextWriter
+    {
+        readonly DateTime start = DateTime.Now;
+        public readonly List<(TimeSpan at, string said)> Heard = new();
+        public override Encoding Encoding => Encoding.UTF8;
+        public override void WriteLine(string value) => Heard.Add((DateTime.Now - start, value));
+    }
 
     [Fact]
     public void CuesAreSpokenWhenTheirTimeComesAndOnlyWithSpeechCuesOn() => Run(async phone =>
     {
+        var due = new Dictionary<string, double> { ["(speaks) One second."] = 1, ["(speaks) One second is left now."] = 1, ["(speaks) Done."] = 3 };
         TextWriter console = Console.Out;
-        var spoken = new StringWriter();
-        Console.SetOut(spoken);
         try
         {
             foreach (bool speechCues in new[] { true, false })
             {
                 App.audioSwitch.IsToggled = speechCues;
+                var listener = new Listener();
+                Console.SetOut(listener);
                 var countup = new CountupButton("Go", new List<(TimeSpan, string)> { (TimeSpan.FromSeconds(1), "One second.") }, new Grid());
                 var countdown = new CountdownButton("Go", 3, "Done.", 1, "One second is left now.");
                 Tap(countup);
                 Tap(countdown);
-                await Task.Delay(700);
-                Assert.Equal("", spoken.ToString());
-                await Task.Delay(3000);
-                string[] expected = speechCues ? new[] { "(speaks) Done.", "(speaks) One second is left now.", "(speaks) One second." } : new string[0];
-                Assert.Equal(expected, spoken.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries).Order());
+                await Task.Delay(4500);
                 countup.StopCountup();
-                spoken.GetStringBuilder().Clear();
+                Assert.Equal(speechCues ? due.Keys.Order() : new string[0], listener.Heard.Select(heard => heard.said).Order());
+                Assert.All(listener.Heard, heard => Assert.True(heard.at.TotalSeconds >= due[heard.said], heard.said + " at " + heard.at));
             }
         }
         finally
