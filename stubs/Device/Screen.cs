@@ -86,7 +86,7 @@ public class Screen
             case ("tap", (ListView list, object selected)):
                 list.SelectedItem = selected;
                 return null;
-            case ("tap", View view):
+            case ("tap", View view) when view.GestureRecognizers.OfType<TapGestureRecognizer>().Any():
                 TapGestureRecognizer tap = view.GestureRecognizers.OfType<TapGestureRecognizer>().First();
                 tap.Command?.Execute(tap.CommandParameter);
                 return null;

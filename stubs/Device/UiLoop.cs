@@ -24,25 +24,14 @@ public class UiLoop : SynchronizationContext, IDispatcher, IDispatcherProvider
         return true;
     }
 
-    public IDispatcherTimer CreateTimer() => new LoopTimer(this);
+    // The app starts no dispatcher timer.
+    public IDispatcherTimer CreateTimer() => throw new NotSupportedException();
 
     public IDispatcher GetForCurrentThread() => this;
 
     public override SynchronizationContext CreateCopy() => this;
 
     public override void Post(SendOrPostCallback callback, object state) => queue.Add(() => callback(state));
-
-    public override void Send(SendOrPostCallback callback, object state)
-    {
-        if (!IsDispatchRequired)
-        {
-            callback(state);
-            return;
-        }
-        using var done = new ManualResetEventSlim();
-        queue.Add(() => { callback(state); done.Set(); });
-        done.Wait();
-    }
 
     /// <summary>
     /// Makes the calling thread the UI thread and runs queued work until done() is true or the
@@ -71,38 +60,5 @@ public class UiLoop : SynchronizationContext, IDispatcher, IDispatcherProvider
         if (task == null || !task.IsCompleted)
             throw new TimeoutException("The UI thread did not finish in " + max);
         return task.GetAwaiter().GetResult();
-    }
-
-    class LoopTimer : IDispatcherTimer
-    {
-        readonly UiLoop loop;
-        int started;
-
-        public LoopTimer(UiLoop loop) => this.loop = loop;
-
-        public TimeSpan Interval { get; set; }
-        public bool IsRepeating { get; set; } = true;
-        public bool IsRunning { get; private set; }
-        public event EventHandler Tick;
-
-        public void Start()
-        {
-            IsRunning = true;
-            Schedule(++started);
-        }
-
-        public void Stop() => IsRunning = false;
-
-        void Schedule(int run) => loop.DispatchDelayed(Interval, () =>
-        {
-            // A stop, or a later start, ends this run.
-            if (!IsRunning || run != started)
-                return;
-            Tick?.Invoke(this, EventArgs.Empty);
-            if (IsRepeating)
-                Schedule(run);
-            else
-                IsRunning = false;
-        });
     }
 }
