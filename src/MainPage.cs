@@ -204,7 +204,7 @@ public class MainPage : ContentPage
                         await dbc.DeleteFavorite(faveId);
                     else
                         await dbc.InsertFavorite((int)drug);
-            await reloadFavorites();
+                    await reloadFavorites();
                 };
                 await Navigation.PushModalAsync(sheet);
             })

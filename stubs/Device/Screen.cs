@@ -81,7 +81,8 @@ public class Screen
                 ((IButtonController)button).SendClicked();
                 return null;
             case ("tap", ToolbarItem item):
-                ((IMenuItemController)item).Activate();
+                if (item.IsEnabled)
+                    ((IMenuItemController)item).Activate();
                 return null;
             case ("tap", (ListView list, object selected)):
                 list.SelectedItem = selected;
