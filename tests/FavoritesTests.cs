@@ -1,21 +1,10 @@
 using AnesthesiaCrossPlatform;
-using AnesthesiaCrossPlatform.Resources.Strings;
 using static Tests.OnPhone;
 
 namespace Tests;
 
 public class FavoritesTests
 {
-    /// <summary>
-    /// The lines of the Favorites section: between its header and the first section of the list.
-    /// </summary>
-    static List<string> Favorites(Page home)
-    {
-        List<string> texts = Texts(home);
-        int start = texts.IndexOf("Favorites") + 1;
-        return texts.GetRange(start, texts.IndexOf(AppResources.EmergencyDrugs) - start).Where((text, i) => i % 2 == 0).ToList();
-    }
-
     static View Line(Element element, string nameAndRoute) =>
         All(element).OfType<View>().First(view => view.GestureRecognizers.Count > 0 && Texts(view).First() == nameAndRoute);
 
@@ -51,14 +40,14 @@ public class FavoritesTests
             Tap(Button(sheet, "Add to Favorites"));
             await Settle();
             Tap(Button(sheet, "Close"));
-            await Settle();
+            await Until(() => Favorites(home).Contains("Ketamine IM"));
             Assert.Equal("Ketamine IM", Favorites(home).Last());
 
             // The favourite's own line offers to remove it.
             Tap(Line(home, "Fentanyl IV"));
             await Settle();
             Tap(Button(phone.CurrentPage(), "Remove from Favorites"));
-            await Settle();
+            await Until(() => !Favorites(home).Contains("Fentanyl IV"));
             Assert.DoesNotContain("Fentanyl IV", Favorites(home));
         }, dataFolder);
         Run(async phone =>

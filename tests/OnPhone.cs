@@ -1,3 +1,5 @@
+using System.Diagnostics;
+using AnesthesiaCrossPlatform.Resources.Strings;
 using StandInPhone;
 
 // The app keeps state in statics (the shared speech switch, the toolbar items, the font size), as
@@ -17,8 +19,8 @@ static class OnPhone
         Phone.Loop.Run(async () =>
         {
             Phone phone = Phone.Start(dataFolder);
-            // The home page opens its database as it appears.
-            await Task.Delay(500);
+            // The home page opens its database as it appears and then shows the favourites.
+            await Until(() => Favorites(phone.CurrentPage()).Count > 0);
             await test(phone);
             return true;
         }, TimeSpan.FromMinutes(2));
@@ -30,6 +32,25 @@ static class OnPhone
     /// Time for what a tap started: a push, a database call, an alert.
     /// </summary>
     public static Task Settle() => Task.Delay(200);
+
+    /// <summary>
+    /// Time for what runs off the UI thread, such as the database: until a condition holds, at most 20 s.
+    /// </summary>
+    public static async Task Until(Func<bool> condition)
+    {
+        for (Stopwatch watch = Stopwatch.StartNew(); !condition() && watch.Elapsed < TimeSpan.FromSeconds(20);)
+            await Task.Delay(50);
+    }
+
+    /// <summary>
+    /// The lines of the home page's Favorites section: between its header and the first section of the list.
+    /// </summary>
+    public static List<string> Favorites(Page home)
+    {
+        List<string> texts = Texts(home);
+        int start = texts.IndexOf("Favorites") + 1;
+        return texts.GetRange(start, texts.IndexOf(AppResources.EmergencyDrugs) - start).Where((text, i) => i % 2 == 0).ToList();
+    }
 
     /// <summary>
     /// Every element under one, in order.
