@@ -18,7 +18,7 @@ public class ActionSheetTests
         Assert.False(add.IsEnabled);
 
         Tap(Button(sheet, "Close"));
-        await Task.Delay(100);
+        await Settle();
         Assert.Empty(phone.Shell.Navigation.ModalStack);
     });
 }

@@ -29,7 +29,7 @@ static class OnPhone
     public static string NewDataFolder() => Directory.CreateTempSubdirectory("anesthesia-test").FullName;
 
     /// <summary>
-    /// Time for what a tap started: a push, a database call, an alert.
+    /// Time for what a tap started on the UI thread: a push, an alert.
     /// </summary>
     public static Task Settle() => Task.Delay(200);
 
