@@ -78,8 +78,8 @@ namespace AnesthesiaCrossPlatform
 
         public void StartCountdown()
         {
-            // Registers with App.ActiveCountdownButtons once per button; StopCountdown removes it
-            // but leaves Added true, so a later start does not re-add it.
+            // Registers with App.ActiveCountdownButtons once per run; StopCountdown removes it and
+            // clears Added, so a later start adds it again.
             if (!Added)
             {
                 App.ActiveCountdownButtons.Add(this);
@@ -119,6 +119,7 @@ namespace AnesthesiaCrossPlatform
         {
             try
             {
+                bool warned = false;
                 // Polls every 50 ms; the loop ends once the remaining time reaches zero or goes
                 // negative.
                 while (RemainingTime.TotalSeconds > 0)
@@ -126,12 +127,13 @@ namespace AnesthesiaCrossPlatform
                     await Task.Delay(50, _cancellationTokenSource.Token);
                     Text = RemainingTime.ToString(@"mm\:ss");
                     _remainingDuration = RemainingTime;
-                    // Floor of seconds matches for the whole second, but SpeakAsync is awaited, so
-                    // the warning is spoken once while that second is spent speaking; a negative
-                    // default of -1 never matches inside the loop.
-                    if (Math.Floor(RemainingTime.TotalSeconds) == _beforefinsecs && App.audioSwitch.IsToggled)
+                    // Floor of seconds matches for the whole second, so warned keeps a warning that
+                    // is spoken before that second ends from being spoken again; a negative default
+                    // of -1 never matches inside the loop.
+                    if (!warned && Math.Floor(RemainingTime.TotalSeconds) == _beforefinsecs && App.audioSwitch.IsToggled)
                     {
                         await TextToSpeech.SpeakAsync(_beforefinmsg);
+                        warned = true;
                     }
                 }
                     
@@ -159,8 +161,8 @@ namespace AnesthesiaCrossPlatform
         }
 
         /// <summary>
-        /// Restarts the countdown with a new duration immediately, reusing the current token source
-        /// rather than creating one.
+        /// Restarts the countdown with a new duration immediately, with a fresh token source as
+        /// StartCountdown makes, since the last one may be disposed or not made yet.
         /// </summary>
         public void ResetCountdown(int countdownSeconds)
         {
@@ -169,6 +171,7 @@ namespace AnesthesiaCrossPlatform
             _startTime = DateTime.Now;
             IsRunning = true;
             IsEnabled = false;
+            _cancellationTokenSource = new CancellationTokenSource();
             UpdateCountdown();
         }
         public void PauseCountdown()
@@ -186,6 +189,7 @@ namespace AnesthesiaCrossPlatform
         public void StopCountdown()
         {
             App.ActiveCountdownButtons.Remove(this);
+            Added = false;
             IsRunning = false;
             Paused = false;
             try
@@ -295,8 +299,9 @@ namespace AnesthesiaCrossPlatform
                 {
                     if (_isPaused)
                     {
-                        // If paused, just update the button text without checking for announcements
-                        await Task.Delay(50);
+                        // If paused, just update the button text without checking for announcements;
+                        // a stop cancels this wait too, so no tick overwrites the restored label.
+                        await Task.Delay(50, _cancellationTokenSource.Token);
                         Text = $"Paused @ {ElapsedTime.ToString(@"mm\:ss")}";
                     }
                     else
@@ -346,6 +351,7 @@ namespace AnesthesiaCrossPlatform
         public void StopCountup()
         {
             App.ActiveCountupButtons.Remove(this);
+            Added = false;
             IsRunning = false;
             _isPaused = false;
             // Clears the banked time so the next start counts from zero.

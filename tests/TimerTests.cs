@@ -25,7 +25,19 @@ public class TimerTests
         Assert.Equal("Go", button.Text);
         Tap(button);
         Assert.InRange(button.RemainingTime.TotalSeconds, 59.5, 60);
+        Assert.Contains(button, App.ActiveCountdownButtons);
         button.StopCountdown();
+
+        // A reset before any start, and one after a run has finished, each run the new duration.
+        var reset = new CountdownButton("Go", 60, "Done");
+        reset.ResetCountdown(1);
+        await Task.Delay(2000);
+        Assert.False(reset.IsRunning);
+        Assert.Equal("Go", reset.Text);
+        reset.ResetCountdown(1);
+        await Task.Delay(300);
+        Assert.True(reset.IsRunning);
+        reset.StopCountdown();
     });
 
     [Fact]
@@ -44,6 +56,16 @@ public class TimerTests
         await Task.Delay(500);
         Assert.InRange((button.ElapsedTime - paused).TotalSeconds, 0.4, 1.4);
         button.StopCountup();
+
+        // Started again, and stopped while paused, it shows its first label again.
+        await Settle();
+        Tap(button);
+        Assert.Contains(button, App.ActiveCountupButtons);
+        Tap(button);
+        await Settle();
+        button.StopCountup();
+        await Settle();
+        Assert.Equal("Go", button.Text);
     });
 
     /// <summary>
