@@ -40,19 +40,22 @@ namespace AnesthesiaCrossPlatform
             Picker rg_wt;
             List<CountdownButton> _countdownButtons = new List<CountdownButton>();
             Grid grid = new Grid();
+            EventHandler backClicked;
     #endregion
 
         public CodePage()
         {
-            // This handler is attached to a toolbar item shared through AppShell. It pops only
-            // when there is a page to return to, so the root page is never popped.
-            AppShell.backtbi.Clicked += async (s,e) =>
+            // This handler is attached to a toolbar item shared through AppShell until the page
+            // leaves the stack. It pops only when there is a page to return to, so the root page
+            // is never popped.
+            backClicked = async (s,e) =>
             {
                 if (Shell.Current.Navigation.NavigationStack.Count > 1)
                 {
                     await Shell.Current.Navigation.PopAsync();
                 }
             };
+            AppShell.backtbi.Clicked += backClicked;
             // The saved log is appended below a fresh header, so each time this page is built a
             // new dated header stacks on top of the earlier entries.
             _eventLog = "\nEvent Log:" + DateTime.Now.ToString() + "\n" + Preferences.Get("eventlog", "");
@@ -630,6 +633,13 @@ namespace AnesthesiaCrossPlatform
             // it.
             Preferences.Set("fromcpr", true);
             
+        }
+        protected override void OnNavigatedFrom(NavigatedFromEventArgs args)
+        {
+            base.OnNavigatedFrom(args);
+            // Once popped, the page lets go of the shared back button, so one tap pops one page.
+            if (args.NavigationType != NavigationType.Push)
+                AppShell.backtbi.Clicked -= backClicked;
         }
         protected override bool OnBackButtonPressed()
         {

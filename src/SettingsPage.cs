@@ -5,18 +5,20 @@ public class SettingsPage : ContentPage
 {
     StackLayout previewll = new();
     MainPage mainPage = new();
+    EventHandler backClicked;
 
     public SettingsPage()
     {
-        // Every SettingsPage built adds one more handler to the shared back button. The stack
-        // check stops the root page from being popped.
-        AppShell.backtbi.Clicked += async (s, e) =>
+        // Every SettingsPage built adds a handler to the shared back button until it leaves the
+        // stack. The stack check stops the root page from being popped.
+        backClicked = async (s, e) =>
         {
             if (Shell.Current.Navigation.NavigationStack.Count > 1)
             {
                 await Shell.Current.Navigation.PopAsync();
             }
         };
+        AppShell.backtbi.Clicked += backClicked;
         Title = AppResources.Settings;
 
         Button fontUp = new Button { Text = AppResources.FontUp, HorizontalOptions = LayoutOptions.Center };
@@ -103,6 +105,14 @@ public class SettingsPage : ContentPage
     protected override bool OnBackButtonPressed()
     {
         return base.OnBackButtonPressed();
+    }
+
+    protected override void OnNavigatedFrom(NavigatedFromEventArgs args)
+    {
+        base.OnNavigatedFrom(args);
+        // Once popped, the page lets go of the shared back button, so one tap pops one page.
+        if (args.NavigationType != NavigationType.Push)
+            AppShell.backtbi.Clicked -= backClicked;
     }
 
     View getPreview()

@@ -12,14 +12,16 @@ public class SyndromePage : ContentPage
 
     private ListView syndromesListView;
     private List<SyndromeClass> syndromes;
+    private EventHandler backClicked;
 
     public SyndromePage()
     {
-        AppShell.backtbi.Clicked += async (s, e) =>
+        backClicked = async (s, e) =>
         {
             // Pops only when something is above the root page, so back never empties the stack.
             if (Shell.Current.Navigation.NavigationStack.Count > 1) await Shell.Current.Navigation.PopAsync();
         };
+        AppShell.backtbi.Clicked += backClicked;
 
         Title = "Syndrome Search";
         AppShell.settingstbi.IsEnabled = false;
@@ -95,5 +97,13 @@ public class SyndromePage : ContentPage
     {
         // The type pattern skips a null selection.
         if (e.SelectedItem is SyndromeClass selectedSymptom) await Navigation.PushAsync(new SyndromeDetailsPage(selectedSymptom));
+    }
+
+    protected override void OnNavigatedFrom(NavigatedFromEventArgs args)
+    {
+        base.OnNavigatedFrom(args);
+        // Once popped, the page lets go of the shared back button; a pushed details page keeps it.
+        if (args.NavigationType != NavigationType.Push)
+            AppShell.backtbi.Clicked -= backClicked;
     }
 }

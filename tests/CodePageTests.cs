@@ -105,5 +105,7 @@ public class CodePageTests
         await Settle();
         Assert.Null(phone.Alert);
         Assert.IsType<MainPage>(phone.CurrentPage());
+        // The Code pages that were left no longer answer the shared back button.
+        Assert.True(await OneBackTapPopsOnePage(phone));
     });
 }

@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using AnesthesiaCrossPlatform;
 using AnesthesiaCrossPlatform.Resources.Strings;
 using StandInPhone;
 
@@ -16,6 +17,8 @@ static class OnPhone
     public static void Run(Func<Phone, Task> test, string dataFolder = null)
     {
         dataFolder ??= NewDataFolder();
+        // The shared back button is static: each run gets the new one that a new process has.
+        AppShell.backtbi = new ToolbarItem();
         Phone.Loop.Run(async () =>
         {
             Phone phone = Phone.Start(dataFolder);
@@ -83,6 +86,20 @@ static class OnPhone
         Tap(tool);
         await Settle();
         return phone.CurrentPage();
+    }
+
+    /// <summary>
+    /// Opens a syndrome's details over the syndrome search, taps the shared back button once, and
+    /// tells whether the search is on top again.
+    /// </summary>
+    public static async Task<bool> OneBackTapPopsOnePage(Phone phone)
+    {
+        Page search = await Open(phone, AppShell.syndromestbi);
+        All(search).OfType<ListView>().Single().SelectedItem = ((IEnumerable<SyndromeClass>)All(search).OfType<ListView>().Single().ItemsSource).First();
+        await Settle();
+        Tap(AppShell.backtbi);
+        await Settle();
+        return phone.CurrentPage() == search;
     }
 
     public static Button Button(Element element, string text) => All(element).OfType<Button>().First(b => b.Text == text);

@@ -23,5 +23,7 @@ public class SettingsTests
         await Settle();
         Assert.Equal(4, All(phone.CurrentPage()).OfType<Label>().First(label => label.Text == "Fentanyl IV").FontSize);
         MainPage.fontsize = 14;
+        // The Settings page that was left no longer answers the shared back button.
+        Assert.True(await OneBackTapPopsOnePage(phone));
     });
 }
