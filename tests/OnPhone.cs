@@ -95,7 +95,8 @@ static class OnPhone
     public static async Task<bool> OneBackTapPopsOnePage(Phone phone)
     {
         Page search = await Open(phone, AppShell.syndromestbi);
-        All(search).OfType<ListView>().Single().SelectedItem = ((IEnumerable<SyndromeClass>)All(search).OfType<ListView>().Single().ItemsSource).First();
+        ListView list = All(search).OfType<ListView>().Single();
+        list.SelectedItem = list.ItemsSource.Cast<SyndromeClass>().First();
         await Settle();
         Tap(AppShell.backtbi);
         await Settle();
