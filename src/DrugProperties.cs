@@ -25,10 +25,9 @@ namespace AnesthesiaCrossPlatform
             return Route;
         }
         /// <summary>
-        /// Returns the color for the drug's class, not its type; throws if Type has no entry in
-        /// DrugColor.
+        /// Returns the color for the drug's class; throws if Type has no entry in DrugColor.
         /// </summary>
-        public Color GetType()
+        public Color GetColor()
         {
             return DrugTypeColor.DrugColor[Type];
         }

@@ -33,7 +33,7 @@ namespace AnesthesiaCrossPlatform
 
 
         /// <summary>
-        /// Every DrugType displayed through GetType needs an entry here, otherwise the lookup
+        /// Every DrugType displayed through GetColor needs an entry here, otherwise the lookup
         /// throws KeyNotFoundException. Several heading categories share TypeHeader, and Sevo
         /// reuses the induction yellow.
         /// </summary>

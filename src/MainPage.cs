@@ -190,7 +190,7 @@ public class MainPage : ContentPage
     public View GetDrugLine(Drug drug, int faveId = -1)
     {
         DrugProperties drugProperties = DrugData.DrugInformation[drug];
-        Color color = drugProperties.GetType();
+        Color color = drugProperties.GetColor();
         View line = GetLine(drugProperties.DisplayName + " " + drugProperties.Route, color, GetDose(drugProperties), color, faveId, false);
         line.GestureRecognizers.Add(new TapGestureRecognizer
         {
