@@ -3,17 +3,6 @@ using Microsoft.Maui.ApplicationModel;
 
 namespace AnesthesiaCrossPlatform;
 
-public class ValueChangedEventArgs : EventArgs
-{
-    public double OldValue { get; set; }
-    public double NewValue { get; set; }
-
-    public ValueChangedEventArgs(double oldValue, double newValue)
-    {
-        OldValue = oldValue;
-        NewValue = newValue;
-    }
-}
 /// <summary>
 /// Converts a 24 hour dose of one opioid into every other listed opioid, scaled down by the
 /// slider's cross-tolerance reduction.
@@ -120,7 +109,7 @@ public class OpioidConverterPage : ContentPage
         Content = scrollView;
     }
 
-    private void Slider_ValueChanged(object sender, Microsoft.Maui.Controls.ValueChangedEventArgs e)
+    private void Slider_ValueChanged(object sender, ValueChangedEventArgs e)
     {
         // Truncates the slider's double value, so 49.9 becomes 49 percent.
         reduction = (int)e.NewValue;
