@@ -163,13 +163,13 @@ public class OpioidConverterPage : ContentPage
             {
                 // Parsing happens inside the loop, so unparsable text returns the message on the
                 // first pass and no partial table is shown.
-                if (float.TryParse(entry.Text, out float equivalent))
+                if (float.TryParse(entry.Text, out float dose))
                 {
                     // Converts the entered dose to the shared scale by dividing by the source
                     // equivalent, then to the target by multiplying by its equivalent, then
                     // applies the reduction.
                     float value = ((100 - reduction) / 100f) *
-                        (equivalent / equivalents[opioidIndex]) *
+                        (dose / equivalents[opioidIndex]) *
                         equivalents[i];
                     // Rounds to three decimal places so the table stays readable.
                     float rounded = (float)(Math.Round(value * 1000)) / 1000;
