@@ -29,13 +29,10 @@ public class SyndromePage : ContentPage
 
         // The resource value is the JSON text itself and is deserialized directly, not read from a
         // file.
-        var jsonDataFilePath = AppResources.SyndromesArray;
-
-        var rawText = jsonDataFilePath;
         // Sorting uses the current culture and ignores case, so the list order can differ between
         // device languages.
         syndromes =
-            JsonConvert.DeserializeObject<List<SyndromeClass>>(rawText).OrderBy(s => s.Syndrome,
+            JsonConvert.DeserializeObject<List<SyndromeClass>>(AppResources.SyndromesArray).OrderBy(s => s.Syndrome,
                 StringComparer.CurrentCultureIgnoreCase).ToList();
 
         searchEntry = new SearchBar
@@ -96,7 +93,7 @@ public class SyndromePage : ContentPage
     private async void SyndromesListView_ItemSelected(object sender, SelectedItemChangedEventArgs e)
     {
         // The type pattern skips a null selection.
-        if (e.SelectedItem is SyndromeClass selectedSymptom) await Navigation.PushAsync(new SyndromeDetailsPage(selectedSymptom));
+        if (e.SelectedItem is SyndromeClass selectedSyndrome) await Navigation.PushAsync(new SyndromeDetailsPage(selectedSyndrome));
     }
 
     protected override void OnNavigatedFrom(NavigatedFromEventArgs args)
