@@ -142,7 +142,7 @@ namespace AnesthesiaCrossPlatform
                 case 0: codekg = weight /2.2; break;
                 case 1: codekg = weight; break;
             }
-            // This must run before the layout at 133, which places weightll. Setting the picker's
+            // This must run before the layout below, which places weightll. Setting the picker's
             // SelectedIndex inside it already raises the units handler, which recomputes the doses
             // once.
             _constructWeightLL();
@@ -314,16 +314,14 @@ namespace AnesthesiaCrossPlatform
             Grid.SetRow(logLabel1, row);
 
             row++;
-            var cprbutton = _cprbutton;
-            var epibutton = _epiButton;
-            grid.Children.Add(cprbutton);
-            Grid.SetColumn(cprbutton, 0);
-            Grid.SetColumnSpan(cprbutton, 1);
-            Grid.SetRow(cprbutton, row);
-            grid.Children.Add(epibutton);
-            Grid.SetColumn(epibutton, 1);
-            Grid.SetColumnSpan(epibutton, 1);
-            Grid.SetRow(epibutton, row);
+            grid.Children.Add(_cprbutton);
+            Grid.SetColumn(_cprbutton, 0);
+            Grid.SetColumnSpan(_cprbutton, 1);
+            Grid.SetRow(_cprbutton, row);
+            grid.Children.Add(_epiButton);
+            Grid.SetColumn(_epiButton, 1);
+            Grid.SetColumnSpan(_epiButton, 1);
+            Grid.SetRow(_epiButton, row);
             // The remaining event buttons only add a log entry and start no timer.
             var amiobtn = new CodeButton { Text = "Amio In" };
             amiobtn.Clicked += logButton;
