@@ -20,7 +20,7 @@ namespace AnesthesiaCrossPlatform
             string _eventLog;
             Label audioLabel;
             StackLayout _tabsLayout;
-            ContentView _peaAsystoleView, _vfUnstableVTView, _thirdBtnView;
+            ContentView _peaAsystoleView, _vfUnstableVTView, _bradyTachyView;
             StackLayout linkslayout;
             private float weight;
             private int weightunits;
@@ -28,13 +28,13 @@ namespace AnesthesiaCrossPlatform
             StackLayout weightll;
             CodeButton peaAsystoleButton = new CodeButton { Text = "PEA/Asys" },
                     vfUnstableVTButton = new CodeButton { Text = "VF/Unst VT" },
-                    thirdbutton = new CodeButton { Text = "BradyTachy" },
+                    bradyTachyButton = new CodeButton { Text = "BradyTachy" },
                     linksbutton = new CodeButton { Text = "Links" },
-                    additionalButton1 = new CodeButton { Text = "Meds" },
-                    additionalButton2 = new CodeButton { Text = "H & T" },
-                    additionalButton3 = new CodeButton { Text = "POCUS" },
-                    additionalButton4 = new CodeButton { Text = "Event Log" };
-            StackLayout weightll_additionalView1, _POCUSview, _additionalView4, emergencymedll = new StackLayout(), handtll = new StackLayout();
+                    medsButton = new CodeButton { Text = "Meds" },
+                    handtButton = new CodeButton { Text = "H & T" },
+                    pocusButton = new CodeButton { Text = "POCUS" },
+                    eventLogButton = new CodeButton { Text = "Event Log" };
+            StackLayout _medsView, _POCUSview, _eventLogView, emergencymedll = new StackLayout(), handtll = new StackLayout();
             MainPage mainPage;
             Entry et_wt;
             Picker rg_wt;
@@ -109,12 +109,12 @@ namespace AnesthesiaCrossPlatform
 
             peaAsystoleButton.Clicked += (s, e) => { SelectTab(0); };
             vfUnstableVTButton.Clicked += (s, e) => { SelectTab(1); };
-            thirdbutton.Clicked += (s, e) => { SelectTab(2); };
+            bradyTachyButton.Clicked += (s, e) => { SelectTab(2); };
             linksbutton.Clicked += (s, e) => { SelectTab(3); };
-            additionalButton1.Clicked += (s, e) => { SelectTab(4); };
-            additionalButton2.Clicked += (s, e) => { SelectTab(5); };
-            additionalButton3.Clicked += (s, e) => { SelectTab(6); };
-            additionalButton4.Clicked += (s, e) => { SelectTab(7); };
+            medsButton.Clicked += (s, e) => { SelectTab(4); };
+            handtButton.Clicked += (s, e) => { SelectTab(5); };
+            pocusButton.Clicked += (s, e) => { SelectTab(6); };
+            eventLogButton.Clicked += (s, e) => { SelectTab(7); };
             
             _peaAsystoleView = new ContentView
             {
@@ -126,7 +126,7 @@ namespace AnesthesiaCrossPlatform
                 Content = new Label { Text = AppResources.VFUnstVT }
             };
 
-            _thirdBtnView = new ContentView
+            _bradyTachyView = new ContentView
             {
                 Content = new Label { Text = AppResources.BradyTachy }
             };
@@ -150,7 +150,7 @@ namespace AnesthesiaCrossPlatform
 
 
             #region Weight, Resources, and 4th Button View versions
-            weightll_additionalView1 = new StackLayout{
+            _medsView = new StackLayout{
                     Children = { weightll, emergencymedll }
             };
             
@@ -238,7 +238,7 @@ namespace AnesthesiaCrossPlatform
             // Tab content container that holds all tab contents
             _tabsLayout = new StackLayout
             {
-                Children = { _peaAsystoleView, _vfUnstableVTView, _thirdBtnView, linkslayout, weightll_additionalView1, handtll, _POCUSview}
+                Children = { _peaAsystoleView, _vfUnstableVTView, _bradyTachyView, linkslayout, _medsView, handtll, _POCUSview}
             };
 
 
@@ -306,12 +306,12 @@ namespace AnesthesiaCrossPlatform
             //logging
 
             row++;
-            var logLabel1 = new Label { Text = "CPR Loggable Events (CPR, Epi have timers)", HorizontalTextAlignment = TextAlignment.Center, FontAttributes = FontAttributes.Bold };
+            var loggableEventsLabel = new Label { Text = "CPR Loggable Events (CPR, Epi have timers)", HorizontalTextAlignment = TextAlignment.Center, FontAttributes = FontAttributes.Bold };
             
-            grid.Children.Add(logLabel1);
-            Grid.SetColumn(logLabel1, 0);
-            Grid.SetColumnSpan(logLabel1, 4);
-            Grid.SetRow(logLabel1, row);
+            grid.Children.Add(loggableEventsLabel);
+            Grid.SetColumn(loggableEventsLabel, 0);
+            Grid.SetColumnSpan(loggableEventsLabel, 4);
+            Grid.SetRow(loggableEventsLabel, row);
 
             row++;
             grid.Children.Add(_cprbutton);
@@ -379,11 +379,11 @@ namespace AnesthesiaCrossPlatform
             Grid.SetRow(deathbtn, row);
 
             row++;
-            var logLabel2 = new Label { Text = "Reference Information", HorizontalTextAlignment = TextAlignment.Center, FontAttributes = FontAttributes.Bold, };
-            grid.Children.Add(logLabel2);
-            Grid.SetColumn(logLabel2, 0);
-            Grid.SetColumnSpan(logLabel2, 4);
-            Grid.SetRow(logLabel2, row);
+            var referenceLabel = new Label { Text = "Reference Information", HorizontalTextAlignment = TextAlignment.Center, FontAttributes = FontAttributes.Bold, };
+            grid.Children.Add(referenceLabel);
+            Grid.SetColumn(referenceLabel, 0);
+            Grid.SetColumnSpan(referenceLabel, 4);
+            Grid.SetRow(referenceLabel, row);
 
             row++;
             // The first four tab buttons fill row 7, one per column.
@@ -394,7 +394,7 @@ namespace AnesthesiaCrossPlatform
                 {
                     case 0: button = peaAsystoleButton; break;
                     case 1: button = vfUnstableVTButton; break;
-                    case 2: button = thirdbutton; break;
+                    case 2: button = bradyTachyButton; break;
                     case 3: button = linksbutton; break;
                 }
                 grid.Children.Add(button);
@@ -410,10 +410,10 @@ namespace AnesthesiaCrossPlatform
                 CodeButton button1;
                 switch (i)
                 {
-                    case 0: button1 = additionalButton1; break;
-                    case 1: button1 = additionalButton2; break;
-                    case 2: button1 = additionalButton3; break;
-                    case 3: button1 = additionalButton4; break;
+                    case 0: button1 = medsButton; break;
+                    case 1: button1 = handtButton; break;
+                    case 2: button1 = pocusButton; break;
+                    case 3: button1 = eventLogButton; break;
                     default:
                         throw new InvalidOperationException("Unexpected index.");
                 }
@@ -432,7 +432,7 @@ namespace AnesthesiaCrossPlatform
             Grid.SetColumnSpan(_tabsLayout, 3);
             Grid.SetRow(_tabsLayout, row);
 
-            _additionalView4 = new StackLayout{
+            _eventLogView = new StackLayout{
                         Orientation = StackOrientation.Vertical,
                         Children = { new StackLayout
                         {
@@ -442,9 +442,9 @@ namespace AnesthesiaCrossPlatform
             };
             Grid.SetColumn(clearBtn, 0);
             Grid.SetColumn(exportBtn, 1);
-            grid.Children.Add(_additionalView4);
-            Grid.SetColumn(_additionalView4, 3);
-            Grid.SetRow(_additionalView4, row);
+            grid.Children.Add(_eventLogView);
+            Grid.SetColumn(_eventLogView, 3);
+            Grid.SetRow(_eventLogView, row);
 
             //To make the view scrollable at the top-level:
             ScrollView scrollView = new ScrollView
@@ -559,22 +559,22 @@ namespace AnesthesiaCrossPlatform
         {
             _peaAsystoleView.IsVisible = index == 0;
             _vfUnstableVTView.IsVisible = index == 1;
-            _thirdBtnView.IsVisible = index == 2;
+            _bradyTachyView.IsVisible = index == 2;
             linkslayout.IsVisible = index == 3;
-            weightll_additionalView1.IsVisible = index == 4;
+            _medsView.IsVisible = index == 4;
             handtll.IsVisible = index == 5;
             _POCUSview.IsVisible = index == 6;
             // The event log view is visible on every tab. Its own button therefore stays disabled.
-            _additionalView4.IsVisible = true;
+            _eventLogView.IsVisible = true;
 
             peaAsystoleButton.IsEnabled = index != 0;
             vfUnstableVTButton.IsEnabled = index != 1;
-            thirdbutton.IsEnabled = index != 2;
+            bradyTachyButton.IsEnabled = index != 2;
             linksbutton.IsEnabled = index !=3;
-            additionalButton1.IsEnabled = index != 4;
-            additionalButton2.IsEnabled = index != 5;
-            additionalButton3.IsEnabled = index != 6;
-            additionalButton4.IsEnabled = false;
+            medsButton.IsEnabled = index != 4;
+            handtButton.IsEnabled = index != 5;
+            pocusButton.IsEnabled = index != 6;
+            eventLogButton.IsEnabled = false;
             mainPage = new MainPage();
         }
 
