@@ -76,9 +76,9 @@ namespace AnesthesiaCrossPlatform
 
                 var faves = new List<Favorite>
                 {
-                    new () { FaveInt=55 }, new () { FaveInt=31 },
-                    new () { FaveInt=47 }, new () { FaveInt=68 },
-                    new () { FaveInt=51 }, new () { FaveInt=52}
+                    new () { FaveInt=(int)Drug.Fentanyl }, new () { FaveInt=(int)Drug.Propofol },
+                    new () { FaveInt=(int)Drug.Rocuronium3 }, new () { FaveInt=(int)Drug.Zofran },
+                    new () { FaveInt=(int)Drug.Neostigmine }, new () { FaveInt=(int)Drug.Sugammadex}
                 };
 
                 foreach (Favorite fvo in faves)
